@@ -12,6 +12,7 @@ public class OpenerTests : IDisposable
     readonly string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
     readonly string oldHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
     readonly GH_Canvas canvas = Instances.ActiveCanvas;
+    readonly GH_Document oldCanvasDocument = Instances.ActiveCanvas.Document;
     readonly TextWriter console = Console.Out;
     readonly GH_Document canvasDocument = new GH_Document();
 
@@ -24,6 +25,7 @@ public class OpenerTests : IDisposable
     public void Dispose()
     {
         Instances.ActiveCanvas = canvas;
+        canvas.Document = oldCanvasDocument;
         Instances.DocumentServer.Documents.Clear();
         Console.SetOut(console);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldHome);
